@@ -111,10 +111,10 @@ public class PlayerController : MonoBehaviour
 		Vector3 mira = Camera.main.WorldToViewportPoint(transform.position);
 			
 	
-		// Mouse and player are both taken to viewport space, 0 to 1, so the offset does not depend
-		// on resolution.
-		x = x / Screen.width - mira.x;
-		y = y / Screen.height - mira.y;
+		// The player is taken to screen pixels, where the mouse is, so the offset keeps the screen's
+		// proportions.
+		x = x - mira.x * Screen.width;
+		y = y - mira.y * Screen.height;
 		
 		
 		float norma = Mathf.Sqrt(x*x + y*y);

@@ -110,6 +110,9 @@ public class JobTests
 			Input.mousePosition = new Vector3(600, 120, 0);	// right of the player on the screen
 			Engine.Frame();
 			Assert.Equal(1, pc.Mira.transform.forward.x, 2);
+			Input.mousePosition = new Vector3(500, 220, 0);	// diagonal on the 800 by 600 screen
+			Engine.Frame();
+			Assert.Equal(pc.Mira.transform.forward.x, pc.Mira.transform.forward.z, 2);
 		}
 		var pad = Arena(0);
 		Input.mousePosition = new Vector3(600, 120, 0);
