@@ -10,7 +10,7 @@ public class EnemyController : MonoBehaviour {
 
 
 	private bool AnimDeath;
-	private float ENEMY_SPEED = 1;
+	private float speed = 1;
 	private float currentRotate = 0;
 	private float currentWalk = 0;
 	private float rotateTime = 0;
@@ -79,7 +79,7 @@ public class EnemyController : MonoBehaviour {
 			}
 			if (currentWalk < walkTime)
 			{
-				transform.Translate (0, 0, ENEMY_SPEED * Time.deltaTime);
+				transform.Translate (0, 0, speed * Time.deltaTime);
 			}else{
 				walkTime = Random.Range (0f, 2f);
 				currentWalk = 0;
@@ -107,7 +107,7 @@ public class EnemyController : MonoBehaviour {
 	{
 		if (collision.gameObject.tag == "Score")
 		{
-			ENEMY_SPEED = 0.4f;
+			speed = 0.4f;
 		}
 		// Only a hit during the bomb's active window plays the death dance (value 4); otherwise
 		// the enemy just slows to 0.4.
@@ -123,7 +123,7 @@ public class EnemyController : MonoBehaviour {
 	{
 		if (other.gameObject.tag == "Score")
 		{
-			ENEMY_SPEED = 1;
+			speed = 1;
 		}
 	
 	}
