@@ -21,7 +21,7 @@ public class Score : MonoBehaviour {
 
 	Animator animator;
 
-	HashSet<GameObject> toScore;
+	HashSet<GameObject> scored;
 
 	// Use this for initialization
 	void Start () 
@@ -30,7 +30,7 @@ public class Score : MonoBehaviour {
 		Player = GameObject.Find ("Player");
 
 		StartCoroutine(CountTime());
-		toScore = new HashSet<GameObject>();
+		scored = new HashSet<GameObject>();
 	}
 	
 	/// <summary>
@@ -53,11 +53,11 @@ public class Score : MonoBehaviour {
 		// blast.
 		if ( TimeScore == true && objHitted.gameObject.tag == "Enemy")
 		{
-			if (!toScore.Contains(objHitted.gameObject))
+			if (!scored.Contains(objHitted.gameObject))
 			{
 				Point++;
 			}
-			toScore.Add(objHitted.gameObject);
+			scored.Add(objHitted.gameObject);
 
 			objHitted.gameObject.GetComponent<Rigidbody>().AddForce(new Vector3 (0, 5, 0), ForceMode.Impulse);
 			Destroy (objHitted.gameObject, 1.5f);
@@ -82,7 +82,7 @@ public class Score : MonoBehaviour {
 		yield return new WaitForSeconds (1.5f);
 		TimeScore = true; 
 
-		toScore.Clear();
+		scored.Clear();
 		yield return new WaitForSeconds (0.02f);
 		TimeScore = false;
 		yield return new WaitForSeconds (1);
