@@ -108,13 +108,13 @@ public class PlayerController : MonoBehaviour
 		float x = Input.mousePosition.x;
 		float y = Input.mousePosition.y;
 		
-		Vector3 mira = Camera.main.WorldToViewportPoint(transform.position);
+		Vector3 playerOnScreen = Camera.main.WorldToViewportPoint(transform.position);
 			
 	
 		// The player is taken to screen pixels, where the mouse is, so the offset keeps the screen's
 		// proportions.
-		x = x - mira.x * Screen.width;
-		y = y - mira.y * Screen.height;
+		x = x - playerOnScreen.x * Screen.width;
+		y = y - playerOnScreen.y * Screen.height;
 		
 		
 		float norma = Mathf.Sqrt(x*x + y*y);
